@@ -46,14 +46,14 @@ public class BlockBlastCreater : MonoBehaviour {
 					}
 				}
 
+				bMatrixs.Add(new BMatrix(matrix));
 				CreateBlock(matrix);
 			}
 		}
 	}
 
 	public void CreateBlockRandom(Block.IBlockListener blockListener){
-		// Picks from bMatrixs, which Build never adds to, so it must be filled before this is
-		// called.
+		// Picks from the definitions Build has parsed so far, so Build must run first.
 		Block block = CreateBlock(bMatrixs[Random.Range(0, bMatrixs.Count)].getMatrix());
 		block.setBlockListener(blockListener);
 	}

@@ -322,6 +322,8 @@ public class BlockLayer : MonoBehaviour, EvmeTo.PKButton.IPKButtonListener, BInp
 				PlayerPrefs.Save();
 			}
 		}
+		// Answered once, the name is no longer the first-launch one.
+		isFirst = false;
 	}
 
 	public void LeaderBoard_Rename(){
