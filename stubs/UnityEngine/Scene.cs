@@ -198,12 +198,13 @@ namespace UnityEngine {
 			}
 		}
 
-		// Start once before an active behaviour's first Update, then the given message.
+		// Start once before an active behaviour's first Update, then the given message; objects
+		// made meanwhile are reached in the same frame.
 		static void run(string message){
-			foreach(GameObject g in scene.ToArray())
-				foreach(Component c in g.components.ToArray()){
-					MonoBehaviour b = c as MonoBehaviour;
-					if(b == null || b.destroyed || !g.activeInHierarchy)
+			for(int i = 0; i < scene.Count; i++)
+				for(int k = 0; k < scene[i].components.Count; k++){
+					MonoBehaviour b = scene[i].components[k] as MonoBehaviour;
+					if(b == null || b.destroyed || !scene[i].activeInHierarchy)
 						continue;
 					if(!b.started){
 						b.started = true;
