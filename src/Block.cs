@@ -19,7 +19,7 @@ public class Block : MonoBehaviour {
 	Vector3 position;
 	Vector3 touchDown;
 
-	Transform temp;
+	Transform anchor;
 
 	int[,] matrix;
 
@@ -42,7 +42,7 @@ public class Block : MonoBehaviour {
 
 		matrix = new int[rows, cols];
 
-		bool isFirst = false;
+		bool hasAnchor = false;
 
 		for (int i = 0; i < rows; i++) {
 			for(int j = 0; j < cols; j++){
@@ -50,11 +50,11 @@ public class Block : MonoBehaviour {
 				// (i, j) is at i * cols + j + 1; the prefab must hold exactly rows * cols children
 				// in row order.
 				if(transforms[i * cols + j + 1].gameObject.activeSelf){
-					if(isFirst == false){
-						isFirst = true;
-						// temp is the first active cell; its board position is the anchor used to
-						// snap the whole piece.
-						temp = transforms[i * cols + j + 1];
+					if(hasAnchor == false){
+						hasAnchor = true;
+						// anchor is the first active cell; its board position is used to snap the
+						// whole piece.
+						anchor = transforms[i * cols + j + 1];
 					}
 					matrix[i, j] = 1;
 					// Count is the number of filled cells and is only built here, so pieces set up
@@ -84,8 +84,8 @@ public class Block : MonoBehaviour {
 		for (int i = 0; i < rows; i++) {
 			for (int j = 0; j < cols; j++) {
 				if(matrix[i, j] == 1){
-					// Here temp ends as the last active cell, not the first as in Start.
-					temp = transforms[i * cols + j + 1];
+					// Here anchor ends as the last active cell, not the first as in Start.
+					anchor = transforms[i * cols + j + 1];
 					transforms[i * cols + j + 1].gameObject.SetActive(true);
 				}
 				else{
@@ -126,8 +126,8 @@ public class Block : MonoBehaviour {
 		transform.position = new Vector3(currentPos.x - boxCenterX, currentPos.y + 1.4f, transform.position.z);
 
 		// Rounding the anchor's offset to whole cells, e.g. y = 3.7 - 1.36 gives i = 2.
-		int i = Mathf.RoundToInt((B_TOP - temp.position.y) / 0.68f);
-		int j = Mathf.RoundToInt((temp.position.x - B_LEFT) / 0.68f);
+		int i = Mathf.RoundToInt((B_TOP - anchor.position.y) / 0.68f);
+		int j = Mathf.RoundToInt((anchor.position.x - B_LEFT) / 0.68f);
 		// The anchor must be on the 10x10 board before any cell is checked.
 		if(i >= 0 && i <= 9 && j >= 0 && j <= 9){
 			int flag = 0;
@@ -153,7 +153,7 @@ public class Block : MonoBehaviour {
 			}
 			
 			if(blockListener != null)
-				blockListener.Block_Move(transform.position - temp.position + MatrixToPosition(i, j), flag == Count);
+				blockListener.Block_Move(transform.position - anchor.position + MatrixToPosition(i, j), flag == Count);
 		}
 		else{
 			if(blockListener != null)
@@ -162,8 +162,8 @@ public class Block : MonoBehaviour {
 	}
 
 	void OnMouseUp(){
-		int i = Mathf.RoundToInt((B_TOP - temp.position.y) / 0.68f);
-		int j = Mathf.RoundToInt((temp.position.x - B_LEFT) / 0.68f);
+		int i = Mathf.RoundToInt((B_TOP - anchor.position.y) / 0.68f);
+		int j = Mathf.RoundToInt((anchor.position.x - B_LEFT) / 0.68f);
 		if(i >= 0 && i <= 9 && j >= 0 && j <= 9){
 			List<BPoint> points = new List<BPoint>();
 
@@ -191,7 +191,7 @@ public class Block : MonoBehaviour {
 
 			if(flag == Count){
 				if(blockListener != null)
-					blockListener.Block_Up(transform.position - temp.position + MatrixToPosition(i, j), true, points, largeTransforms[1].gameObject.GetComponent<SpriteRenderer>().sprite);
+					blockListener.Block_Up(transform.position - anchor.position + MatrixToPosition(i, j), true, points, largeTransforms[1].gameObject.GetComponent<SpriteRenderer>().sprite);
 				
 				// The piece is destroyed before Block_Removed so the listener sees its slot as
 				// empty when it respawns or checks for game over.
