@@ -130,7 +130,7 @@ public class Block : MonoBehaviour {
 		int j = Mathf.RoundToInt((anchor.position.x - B_LEFT) / 0.68f);
 		// The anchor must be on the 10x10 board before any cell is checked.
 		if(i >= 0 && i <= 9 && j >= 0 && j <= 9){
-			int flag = 0;
+			int freeCells = 0;
 
 			Transform[] largeTransforms = transform.GetComponentsInChildren<Transform>(true);
 			for (int m = 0; m < rows; m++) {
@@ -143,17 +143,17 @@ public class Block : MonoBehaviour {
 						int v = Mathf.RoundToInt((cellTransform.position.x - B_LEFT) / 0.68f);
 						
 						if(u >= 0 && u <= 9 && v >= 0 && v <= 9){
-							// flag counts cells that land on free board cells; the drop is valid
-							// only when every filled cell does, i.e. flag == Count.
+							// freeCells counts cells that land on free board cells; the drop is valid
+							// only when every filled cell does, i.e. freeCells == Count.
 							if(!blockListener.Block_CheckHasCell(u, v))
-								flag++;
+								freeCells++;
 						}
 					}
 				}
 			}
 			
 			if(blockListener != null)
-				blockListener.Block_Move(transform.position - anchor.position + MatrixToPosition(i, j), flag == Count);
+				blockListener.Block_Move(transform.position - anchor.position + MatrixToPosition(i, j), freeCells == Count);
 		}
 		else{
 			if(blockListener != null)
@@ -167,7 +167,7 @@ public class Block : MonoBehaviour {
 		if(i >= 0 && i <= 9 && j >= 0 && j <= 9){
 			List<BPoint> points = new List<BPoint>();
 
-			int flag = 0;
+			int freeCells = 0;
 
 			Transform[] largeTransforms = transform.GetComponentsInChildren<Transform>(true);
 			for (int m = 0; m < rows; m++) {
@@ -181,7 +181,7 @@ public class Block : MonoBehaviour {
 
 						if(u >= 0 && u <= 9 && v >= 0 && v <= 9){
 							if(!blockListener.Block_CheckHasCell(u, v)){
-								flag++;
+								freeCells++;
 								points.Add(new BPoint(u, v));
 							}
 						}
@@ -189,7 +189,7 @@ public class Block : MonoBehaviour {
 				}
 			}
 
-			if(flag == Count){
+			if(freeCells == Count){
 				if(blockListener != null)
 					blockListener.Block_Up(transform.position - anchor.position + MatrixToPosition(i, j), true, points, largeTransforms[1].gameObject.GetComponent<SpriteRenderer>().sprite);
 				
@@ -222,37 +222,36 @@ public class Block : MonoBehaviour {
 	/// jmatrix), using local offsets so the current drag position does not matter.
 	/// </summary>
 	public bool checkAddBlockIntoMatrix(int imatrix, int jmatrix){
-		int flag = 0;
+		int freeCells = 0;
 
-		Vector3 orginal = Vector3.zero; // vv tri goc (vi tri cua tam)
+		Vector3 original = Vector3.zero; // the first active cell's local position
 
 		Transform[] transforms = transform.GetComponentsInChildren<Transform>(true);
 		for (int i = 1; i < transforms.Length; i++) {
 			if(transforms[i].gameObject.activeSelf){
-				orginal = transforms[i].localPosition;
+				original = transforms[i].localPosition;
 				break;
 			}
 		}
 		
-		Vector3 f = MatrixToPosition(imatrix, jmatrix);
+		Vector3 anchorPosition = MatrixToPosition(imatrix, jmatrix);
 		
 		for (int i = 1; i < transforms.Length; i++) {
 			if(transforms[i].gameObject.activeSelf){
-				Vector3 temp1 = transforms[i].localPosition;
-				Vector3 changeVector = temp1 - orginal;
-				Vector3 s = f + changeVector;
+				Vector3 changeVector = transforms[i].localPosition - original;
+				Vector3 cellPosition = anchorPosition + changeVector;
 				
-				int i2 = Mathf.RoundToInt((B_TOP - s.y) / 0.68f);
-				int j2 = Mathf.RoundToInt((s.x - B_LEFT) / 0.68f);
+				int i2 = Mathf.RoundToInt((B_TOP - cellPosition.y) / 0.68f);
+				int j2 = Mathf.RoundToInt((cellPosition.x - B_LEFT) / 0.68f);
 				
 				if(i2 >= 0 && i2 <= 9 && j2 >= 0 && j2 <= 9){
 					if(!blockListener.Block_CheckHasCell(i2, j2))
-						flag++;
+						freeCells++;
 				}
 			}
 		}
 		
-		if(flag == Count)
+		if(freeCells == Count)
 			return true;
 		else
 			return false;
