@@ -66,13 +66,13 @@ public class BlockLayer : MonoBehaviour, EvmeTo.PKButton.IPKButtonListener, BInp
 
 		for (int i = 0; i < 10; i++) {
 			for (int j = 0; j < 10; j++) {
-				GameObject gameObject = Instantiate(cellPrefab) as GameObject;
-				gameObject.transform.parent = transform;
-				gameObject.transform.position = Block.MatrixToPosition(i, j);
-				cells[i, j] = gameObject.GetComponent<Cell>();
+				GameObject cellObject = Instantiate(cellPrefab) as GameObject;
+				cellObject.transform.parent = transform;
+				cellObject.transform.position = Block.MatrixToPosition(i, j);
+				cells[i, j] = cellObject.GetComponent<Cell>();
 				// Every board cell exists from the start; an active cell means filled, inactive
 				// means empty.
-				gameObject.SetActive(false);
+				cellObject.SetActive(false);
 			}
 		}
 
@@ -86,15 +86,15 @@ public class BlockLayer : MonoBehaviour, EvmeTo.PKButton.IPKButtonListener, BInp
 		float[] firstPositions = new float[]{-2.4f, 0, 2.4f};
 
 		for (int i = 0; i < 3; i++) {
-			GameObject gameObject = Instantiate(blockPrefabs[Random.Range(0, blockPrefabs.Length)]) as GameObject;
+			GameObject blockObject = Instantiate(blockPrefabs[Random.Range(0, blockPrefabs.Length)]) as GameObject;
 
-			BoxCollider2D boxCollider = gameObject.GetComponent<BoxCollider2D>();
+			BoxCollider2D boxCollider = blockObject.GetComponent<BoxCollider2D>();
 
 			// Centres each piece on its slot using half the collider centre, since pieces wait at
 			// half scale.
-			gameObject.transform.position = new Vector3(firstPositions[i] - boxCollider.center.x / 2, gameObject.transform.position.y, gameObject.transform.position.z);
+			blockObject.transform.position = new Vector3(firstPositions[i] - boxCollider.center.x / 2, blockObject.transform.position.y, blockObject.transform.position.z);
 
-			Block block = gameObject.GetComponent<Block>();
+			Block block = blockObject.GetComponent<Block>();
 			block.blockIndex = i;
 			block.setBlockListener(this);
 			block.setDrawable(blockSprites[Random.Range(0, blockSprites.Length)]);
@@ -143,7 +143,7 @@ public class BlockLayer : MonoBehaviour, EvmeTo.PKButton.IPKButtonListener, BInp
 	}
 
 	void CheckEat(){
-		// check cot
+		// check columns
 
 
 		for (int col = 0; col < 10; col++) {
@@ -158,7 +158,7 @@ public class BlockLayer : MonoBehaviour, EvmeTo.PKButton.IPKButtonListener, BInp
 					cells[row, col].CanEat = true;
 		}
 
-		// check hang
+		// check rows
 		for (int row = 0; row < 10; row++) {
 			bool available = true;
 			for (int col = 0; col < 10; col++) {
